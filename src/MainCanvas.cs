@@ -2774,6 +2774,7 @@ internal partial class MainCanvas : Canvas
 				break;
 			case 3:
 				TUWnd2.put(m_iWndTitleHajime);
+				if(m_iMsgWait != 0)		TUWnd2.put(m_iWndMsg);
 				break;
 			case 4:
 				TUWnd2.put(m_iWndTitleSonotaA);

@@ -1,0 +1,59 @@
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Drives MainCanvas as the host does: a 480x640 screen, keys held for a frame, paint.</summary>
+internal static class Play
+{
+	public const int UP = 0x20000;
+	public const int DOWN = 0x80000;
+	public const int LEFT = 0x10000;
+	public const int RIGHT = 0x40000;
+	public const int SELECT = 0x100000;
+	public const int CANCEL = 0x200000;
+
+	public static MainCanvas start()
+	{
+		MainCanvas m = new MainCanvas();
+
+		// The fonts are loaded once a screen size; each test has a canvas of its own.
+		DJFont.m_iScr = 0;
+		m.m_iWidth = 480;
+		m.m_iHeight = 640;
+		m.run();
+		paint(m);
+		return m;
+	}
+
+	public static void paint(MainCanvas m)
+	{
+		m.paint(new Graphics(new System.Drawing.Bitmap(480, 640)));
+	}
+
+	public static void press(MainCanvas m, params int[] keys)
+	{
+		foreach(int k in keys) {
+			m.m_iKeypad = k;
+			m.run();
+			m.m_iKeypad = 0;
+			m.run();
+		}
+	}
+
+	/// <summary>Start, New game, then the frames up to the game screen.</summary>
+	public static MainCanvas newGame()
+	{
+		MainCanvas m = start();
+
+		press(m, SELECT, SELECT);
+		m.run();
+		m.run();
+		paint(m);
+		return m;
+	}
+
+	public static string text(int iWnd, int row)
+	{
+		return TUW_Text.m_sa[TUWnd.getText(iWnd, row)].ToString();
+	}
+}
