@@ -4162,11 +4162,11 @@ internal partial class MainCanvas : Canvas
 
 			// Checks the stations on both sides of the train, perpendicular to its heading, at
 			// each of its two end cells.
-			b = Train.getAngle16(n) + 4 & 7;
-			i = Station.searchIndex(y + getVY(b), x + getVX(b));
+			b = Train.getAngle16(n) + 4 & 15;
+			i = Station.searchIndex(y + getVY(b) / 2, x + getVX(b) / 2);
 			if(i != -1)	return i;
-			b = Train.getAngle16(n) + 12 & 7;
-			i = Station.searchIndex(y + getVY(b), x + getVX(b));
+			b = Train.getAngle16(n) + 12 & 15;
+			i = Station.searchIndex(y + getVY(b) / 2, x + getVX(b) / 2);
 			if(i != -1)	return i;
 		}
 
