@@ -172,7 +172,7 @@ internal static class Train
 			if(m == d)	break;
 			y = s > 0 ? Rail.m_iTY[r] : Rail.m_iFY[r];
 			x = s > 0 ? Rail.m_iTX[r] : Rail.m_iFX[r];
-			j = next(e, r, y, x, Rail.getAngle360(r) + (s > 0 ? 0 : 180));
+			j = next(e, r, y, x);
 			if(j == -1)	break;
 			r = j;
 			s = Rail.m_iFY[r] == y && Rail.m_iFX[r] == x ? 1 : -1;
@@ -183,17 +183,22 @@ internal static class Train
 		return m;
 	}
 
-	/// <summary>The rail end e goes on to at (y, x), arriving on r heading a degrees, or -1. The
-	/// tail keeps to the head's rail.</summary>
-	static int next(int e, int r, int y, int x, int a)
+	/// <summary>The rail end e goes on to from r at (y, x), or -1: the straightest turning less
+	/// than 90 degrees, or with the branch's bit set the sharpest into its cell. The tail keeps to
+	/// the head's rail.</summary>
+	static int next(int e, int r, int y, int x)
 	{
 		int[] c = Rail.searchRailEnd(y, x);
+		int a = TUJLib.getAngle(other(Rail.m_iFY, Rail.m_iTY, r, y, x), other(Rail.m_iFX, Rail.m_iTX, r, y, x), y, x);
 		int g = -1;
 		int n = -1;
+		int q = -1;
 		int t = 90;
+		int u = -1;
 		int b;
 		int k;
-		int w;
+		int v;
+		int z;
 		int d;
 
 		if(c == null)	return -1;
@@ -203,14 +208,21 @@ internal static class Train
 		}
 		for(b = 0; b < c.Length; b++) {
 			k = c[b];
-			w = Rail.m_iFY[k] == y && Rail.m_iFX[k] == x ? 1 : -1;
-			d = System.Math.Abs(Rail.getAngle360(k) + (w > 0 ? 0 : 180) - a) % 360;
+			v = other(Rail.m_iFY, Rail.m_iTY, k, y, x);
+			z = other(Rail.m_iFX, Rail.m_iTX, k, y, x);
+			d = System.Math.Abs(TUJLib.getAngle(y, x, v, z) - a);
 			if(d > 180)	d = 360 - d;
 			if(k == r || d >= 90)	continue;
-			if((y + System.Math.Sign((w > 0 ? Rail.m_iTY[k] : Rail.m_iFY[k]) - y)) / 64 * 192 + (x + System.Math.Sign((w > 0 ? Rail.m_iTX[k] : Rail.m_iFX[k]) - x)) / 64 == g)	return k;
+			if(d > u && (y + System.Math.Sign(v - y)) / 64 * 192 + (x + System.Math.Sign(z - x)) / 64 == g)	{ u = d; q = k; }
 			if(d < t)	{ t = d; n = k; }
 		}
-		return n;
+		return q != -1 ? q : n;
+	}
+
+	/// <summary>The coordinate (f or t) of rail k's end that is not (y, x).</summary>
+	static int other(short[] f, short[] t, int k, int y, int x)
+	{
+		return Rail.m_iFY[k] == y && Rail.m_iFX[k] == x ? t[k] : f[k];
 	}
 
 	/// <summary>n, or less so that no standing train's countdown passes 0.</summary>
@@ -249,19 +261,25 @@ internal static class Train
 	public static void renewRYX(int i)
 	{
 		int e;
-		int r;
 		long y;
 		long x;
 
 		for(e = i * 2; e < i * 2 + 2; e++) {
-			r = m_aRN[e];
-			y = Rail.m_iFY[r] * 288000000L + (Rail.m_iTY[r] - Rail.m_iFY[r]) * m_aRP[e] / length(r);
-			x = Rail.m_iFX[r] * 288000000L + (Rail.m_iTX[r] - Rail.m_iFX[r]) * m_aRP[e] / length(r);
+			y = at(Rail.m_iFY, Rail.m_iTY, e);
+			x = at(Rail.m_iFX, Rail.m_iTX, e);
 			m_aRY[e] = (int)((y + 144000000L) / 288000000L);
 			m_aRX[e] = (int)((x + 144000000L) / 288000000L);
 			m_aMY[e] = (int)(y / 18432000000L);
 			m_aMX[e] = (int)(x / 18432000000L);
 		}
+	}
+
+	/// <summary>End e's coordinate in U, f and t that of its rail's ends.</summary>
+	static long at(short[] f, short[] t, int e)
+	{
+		int r = m_aRN[e];
+
+		return f[r] * 288000000L + (long)System.Math.Round((double)(t[r] - f[r]) * m_aRP[e] * 288000000 / length(r));
 	}
 
 	public static int getRCY(int i)
