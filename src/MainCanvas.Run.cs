@@ -306,7 +306,9 @@ internal partial class MainCanvas
 
 		if(m_bTrainLock != 0)	setCursorTrain(m_iTrainNo);
 		m_sba[2] = (sbyte)m_bCmd;
-		nextFrame(ms * 60);
+		// nextFrame stops at each 10-second step of the trains; the rest is run in later frames.
+		if(m_bCmd == 0)	m_iNextCount += ms * 60;
+		m_iNextCount -= nextFrame(m_iNextCount);
 		if(m_la[0] == 165542400000L) {
 			startRank();
 			return;

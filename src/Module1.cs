@@ -8,6 +8,8 @@ using System.Windows.Forms;
 internal static partial class Module1
 {
 	private static MainCanvas m_mc;
+	/// <summary>The keys held; a key pressed and let go within a frame still counts for one.</summary>
+	private static int m_iHeld;
 
 	public static uint timeGetTime()
 	{
@@ -53,9 +55,9 @@ internal static partial class Module1
 		f.FormBorderStyle = FormBorderStyle.FixedSingle;
 		f.MaximizeBox = false;
 		f.Paint += (s, e) => e.Graphics.DrawImageUnscaled(bmp, 0, 0);
-		f.KeyDown += (s, e) => { m_mc.m_iKeypad |= getKeyBit(e.KeyCode); };
+		f.KeyDown += (s, e) => { m_iHeld |= getKeyBit(e.KeyCode); m_mc.m_iKeypad |= m_iHeld; };
 		f.KeyPress += (s, e) => { if(e.KeyChar == '*') m_mc.m_iKeypad |= 0x400; };
-		f.KeyUp += (s, e) => { m_mc.m_iKeypad &= ~getKeyBit(e.KeyCode); if(e.KeyCode == Keys.D8) m_mc.m_iKeypad &= ~0x400; };
+		f.KeyUp += (s, e) => { m_iHeld &= ~getKeyBit(e.KeyCode); };
 		f.MouseMove += (s, e) => { m_mc.m_iMouseY = e.Y; m_mc.m_iMouseX = e.X; m_mc.m_bMouseMove = 1; };
 		f.MouseDown += (s, e) => {
 			if(e.Button == MouseButtons.Right)	{ m_mc.m_iMouseR = 1; return; }
@@ -72,6 +74,7 @@ internal static partial class Module1
 		t.Interval = 10;
 		t.Tick += (s, e) => {
 			m_mc.run();
+			m_mc.m_iKeypad = m_iHeld;
 			if(m_mc.m_bRepaintAsk != 0) {
 				m_mc.m_bRepaintAsk = 0;
 				m_mc.paint(g);

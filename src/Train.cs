@@ -63,9 +63,15 @@ internal static class Train
 		return m_aRN[i * 2] >= 0 ? 1 : 0;
 	}
 
+	/// <summary>The slot of the bought train numbered no, or -1.</summary>
 	public static int toIndex(int no)
 	{
-		throw new NotImplementedException();
+		int i;
+
+		for(i = 0; i < size(); i++) {
+			if(m_aRN[i * 2] != -2 && m_n[i] == no)	return i;
+		}
+		return -1;
 	}
 
 	public static void arrange(int i, int rail, long rp, int d16)
@@ -78,9 +84,15 @@ internal static class Train
 		throw new NotImplementedException();
 	}
 
+	/// <summary>n, or less so that no standing train's countdown passes 0.</summary>
 	public static int researchNextCount(int n)
 	{
-		throw new NotImplementedException();
+		int i;
+
+		for(i = 0; i < size(); i++) {
+			if(isArrange(i) != 0 && m_SP[i] < 0 && -m_SP[i] < n)	n = -m_SP[i];
+		}
+		return n;
 	}
 
 	public static int getTakeP(int n)

@@ -52,6 +52,12 @@ internal static class Play
 		return m;
 	}
 
+	/// <summary>Runs the game clock ms on, as the frames do.</summary>
+	public static void advance(MainCanvas m, long ms)
+	{
+		while(ms > 0)	ms -= m.nextFrame((int)System.Math.Min(ms, 3600000));
+	}
+
 	public static string text(int iWnd, int row)
 	{
 		return TUW_Text.m_sa[TUWnd.getText(iWnd, row)].ToString();
