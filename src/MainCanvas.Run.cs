@@ -110,7 +110,7 @@ internal partial class MainCanvas
 		m_iWndTitleHajime = TUWnd.create(c, h / 2, f * 8, 0, 0x000080, "New game", "Load", "Load auto-save");
 		m_iWndTitleSonotaA = TUWnd.create(c, h / 2, f * 8, 0, 0x000080, "Login", "Help");
 		m_iWndTitleSonotaB = TUWnd.create(0, h / 3, w, 0, 0x000080, "Arrows: move", "Enter, Space: select", "Esc, Backspace: back", "Tab: train list", "*: 2D/3D", "1 / 3, wheel: zoom", "Mouse: move, drag, click");
-		m_iWndTitleLogin = TUWnd.create(c, h / 3, f * 8, 0, 0x000080, "ID", "Password", "", "");
+		m_iWndTitleLogin = TUWnd.create(c, h / 4, f * 8, 0, 0x000080, "ID", "Password", "", "");
 		m_iWndMsg = TUWnd.create(f, h / 2 - f * 2, 0, 0, 0x600000, "");
 		m_iWndYesNo = TUWnd.create(c, h * 3 / 5, f * 4, 0, 0x000080, "Yes", "No");
 		m_iWndDate = TUWnd.create(0, 0, 0, 0, 0x000040, "");
