@@ -63,7 +63,7 @@ internal static class Train
 		return m_aRN[i * 2] >= 0 ? 1 : 0;
 	}
 
-	/// <summary>The slot of the bought train numbered no, else -1.</summary>
+	/// <summary>The slot of the bought train numbered no, or -1.</summary>
 	public static int toIndex(int no)
 	{
 		int i;
