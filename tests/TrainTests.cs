@@ -48,7 +48,7 @@ public class TrainTests
 		for(i = 0; i < row; i++)	Play.press(m, Play.DOWN);
 	}
 
-	/// <summary>Train, Buy, the list's row (from row 0), then model and colour in BuyTrain, Yes.</summary>
+	/// <summary>Train, Buy, the list's row, then model and red in BuyTrain, Yes.</summary>
 	static void buy(MainCanvas m, int row, int model, int red)
 	{
 		int i;
@@ -141,6 +141,7 @@ public class TrainTests
 		Assert.Equal(60000, r[1 - b]);
 		Assert.Equal(180000, r[b]);
 		Assert.Equal(Train.getMaxSP_um(i), r[2]);
+		Assert.Equal(255, r[3]);
 		Assert.Equal(1 << 0 | 1 << 8, r[4]);
 		Assert.True(Station.m_PTM[0] > 0 && Station.m_PTM[1] > 0);
 		Assert.True(m.m_sdwa[0] - inc > 0);
@@ -198,23 +199,28 @@ public class TrainTests
 		MainCanvas m = world();
 		int b;
 		int i;
+		int j;
 		int k;
 
 		rail(m, 6432, 5760, 6752, 6400);
 		b = Bunki.searchIndex(100, 90);
 		buy(m, 0, 0, 0);
+		i = Train.toIndex(0);
 		for(k = 0; k < 2; k++) {
-			for(i = 0; i < 144; i++)	m.setABit(Bunki.m_sbaDia, b * 144 + i, k);
+			for(j = 0; j < 144; j++)	m.setABit(Bunki.m_sbaDia, b * 144 + j, k);
 			place(m, 0, 100, 88, 0);
-			i = Train.toIndex(0);
-			Train.advance(i, 18432000000L * 3);
-			Assert.Equal(k == 0 ? 6432 : 6475, Train.m_aRY[i * 2]);
+			Train.advance(i, 288000000L * 112);
+			// The slot turns to straight with the head past the point: the tail keeps to its path.
+			for(j = 0; j < 144; j++)	m.setABit(Bunki.m_sbaDia, b * 144 + j, 0);
+			Train.advance(i, 18432000000L * 2);
+			Assert.Equal(k == 0 ? 6432 : 6496, Train.m_aRY[i * 2]);
+			Assert.Equal(k == 0 ? 6432 : 6482, Train.m_aRY[i * 2 + 1]);
 			Assert.Equal(k, Train.getAngle16(i));
 		}
 	}
 
 	[Fact]
-	public void DeadEndTurnsAndPassingFormsDoNotStop()
+	public void DeadEndTurnsPassingFormsDoNotStopRemovedRailUnplaces()
 	{
 		MainCanvas m = world();
 		int b = Form.searchIndex(100, 97);
@@ -224,11 +230,18 @@ public class TrainTests
 		buy(m, 0, 0, 0);
 		place(m, 0, 100, 95, 0);
 		i = Train.toIndex(0);
+		Train.m_SP[i] = 500000;
 		Assert.Equal(0, Train.advance(i, 18432000000L * 8));
 		Assert.Equal(0, Train.m_SP[i]);
 		Assert.Equal(8, Train.getAngle16(i));
 		Assert.Equal(6368, Train.m_aRX[i * 2]);
 		Assert.Equal(6400, Train.m_aRX[i * 2 + 1]);
+		// Rail, Remove on the train's cell: it is bought but no longer placed.
+		Play.press(m, Play.SELECT, Play.SELECT, Play.DOWN, Play.SELECT);
+		m.m_swa[1] = 100;
+		m.m_swa[2] = 99;
+		Play.press(m, Play.SELECT, Play.SELECT);
+		Assert.Equal(-1, Train.m_aRN[i * 2]);
 	}
 
 	[Fact]
