@@ -184,8 +184,9 @@ internal static class Train
 	}
 
 	/// <summary>The rail end e goes on to from r at (y, x), or -1: the straightest turning less
-	/// than 90 degrees, or with the branch's bit set the sharpest into its cell. The tail keeps to
-	/// the head's rail.</summary>
+	/// than 90 degrees, or with the branch's bit set the sharpest into its cell; rails of no length
+	/// (selecting a rail's start twice builds one) are passed by. The tail keeps to the head's
+	/// rail.</summary>
 	static int next(int e, int r, int y, int x)
 	{
 		int[] c = Rail.searchRailEnd(y, x);
@@ -212,7 +213,7 @@ internal static class Train
 			z = other(Rail.m_iFX, Rail.m_iTX, k, y, x);
 			d = System.Math.Abs(TUJLib.getAngle(y, x, v, z) - a);
 			if(d > 180)	d = 360 - d;
-			if(k == r || d >= 90)	continue;
+			if(k == r || d >= 90 || v == y && z == x)	continue;
 			if(d > u && (y + System.Math.Sign(v - y)) / 64 * 192 + (x + System.Math.Sign(z - x)) / 64 == g)	{ u = d; q = k; }
 			if(d < t)	{ t = d; n = k; }
 		}

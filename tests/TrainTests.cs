@@ -227,6 +227,9 @@ public class TrainTests
 		int i;
 
 		for(i = 0; i < 144; i++)	Form.m_DD[b * 144 + i] = 0;
+		// Selecting the end twice builds a rail of no length there; the end stays dead.
+		rail(m, 6432, 6400, 6432, 6400);
+		Assert.Equal(2, Rail.searchRailEnd(6432, 6400).Length);
 		buy(m, 0, 0, 0);
 		place(m, 0, 100, 95, 0);
 		i = Train.toIndex(0);
