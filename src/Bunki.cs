@@ -79,14 +79,14 @@ internal static class Bunki
 		return -1;
 	}
 
-	/// <summary>Frees the branches whose point lies in or on the border of the cell, or whose
-	/// timetable cell it is.</summary>
+	/// <summary>Frees the branches whose point lies in or on the border of the cell (their
+	/// timetable cell touches the point, so it is among them).</summary>
 	public static void removeM(int my, int mx)
 	{
 		int i;
 
 		for(i = 0; i < m_y.Length; i++) {
-			if(System.Math.Abs(m_y[i] - my * 64 - 32) <= 32 && System.Math.Abs(m_x[i] - mx * 64 - 32) <= 32 || m_my[i] == my && m_mx[i] == mx)	m_y[i] = -1;
+			if(System.Math.Abs(m_y[i] - my * 64 - 32) <= 32 && System.Math.Abs(m_x[i] - mx * 64 - 32) <= 32)	m_y[i] = -1;
 		}
 	}
 }
