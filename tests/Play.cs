@@ -58,6 +58,23 @@ internal static class Play
 		while(ms > 0)	ms -= m.nextFrame((int)System.Math.Min(ms, 3600000));
 	}
 
+	/// <summary>As the game builds after YesNo.</summary>
+	public static void rail(MainCanvas m, int fy, int fx, int ty, int tx)
+	{
+		m.m_iFY = fy;
+		m.m_iFX = fx;
+		m.m_swa[3] = (short)ty;
+		m.m_swa[4] = (short)tx;
+		m.constructRail();
+	}
+
+	public static void station(MainCanvas m, int y, int x)
+	{
+		m.m_swa[1] = (short)y;
+		m.m_swa[2] = (short)x;
+		m.constructStation();
+	}
+
 	public static string text(int iWnd, int row)
 	{
 		return TUW_Text.m_sa[TUWnd.getText(iWnd, row)].ToString();

@@ -13,30 +13,14 @@ public class TrainTests
 		m.m_sba[5] = 0;
 		for(y = 90; y < 112; y++)
 			for(x = 70; x < 110; x++)	m.setMapTyp(y, x, 2);
-		rail(m, 6432, 5120, 6432, 6400);
-		station(m, 101, 82);
-		station(m, 101, 97);
+		Play.rail(m, 6432, 5120, 6432, 6400);
+		Play.station(m, 101, 82);
+		Play.station(m, 101, 97);
 		for(x = -3; x <= 3; x++) {
 			m.setMapTyp(102, 82 + x, 15 + (x & 1) * 12);
 			m.setMapTyp(102, 97 + x, 15 + (x & 1) * 12);
 		}
 		return m;
-	}
-
-	static void rail(MainCanvas m, int fy, int fx, int ty, int tx)
-	{
-		m.m_iFY = fy;
-		m.m_iFX = fx;
-		m.m_swa[3] = (short)ty;
-		m.m_swa[4] = (short)tx;
-		m.constructRail();
-	}
-
-	static void station(MainCanvas m, int y, int x)
-	{
-		m.m_swa[1] = (short)y;
-		m.m_swa[2] = (short)x;
-		m.constructStation();
 	}
 
 	/// <summary>Moves the train list's cursor to the row.</summary>
@@ -202,7 +186,7 @@ public class TrainTests
 		int j;
 		int k;
 
-		rail(m, 6432, 5760, 6752, 6400);
+		Play.rail(m, 6432, 5760, 6752, 6400);
 		b = Bunki.searchIndex(100, 90);
 		buy(m, 0, 0, 0);
 		i = Train.toIndex(0);
@@ -228,7 +212,7 @@ public class TrainTests
 
 		for(i = 0; i < 144; i++)	Form.m_DD[b * 144 + i] = 0;
 		// Selecting the end twice builds a rail of no length there; the end stays dead.
-		rail(m, 6432, 6400, 6432, 6400);
+		Play.rail(m, 6432, 6400, 6432, 6400);
 		Assert.Equal(2, Rail.searchRailEnd(6432, 6400).Length);
 		buy(m, 0, 0, 0);
 		place(m, 0, 100, 95, 0);
