@@ -80,9 +80,9 @@ internal class Primitive
 		double l = System.Math.Sqrt((double)a[i] * a[i] + (double)a[i+1] * a[i+1] + (double)a[i+2] * a[i+2]);
 
 		if(l == 0)	return;
-		a[i]   = (int)System.Math.Round(a[i]   * 4096 / l);
-		a[i+1] = (int)System.Math.Round(a[i+1] * 4096 / l);
-		a[i+2] = (int)System.Math.Round(a[i+2] * 4096 / l);
+		a[i]   = (int)System.Math.Round(a[i]   * 4096d / l);
+		a[i+1] = (int)System.Math.Round(a[i+1] * 4096d / l);
+		a[i+2] = (int)System.Math.Round(a[i+2] * 4096d / l);
 	}
 }
 
