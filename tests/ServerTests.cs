@@ -83,4 +83,42 @@ public class ServerTests : IClassFixture<ServerFixture>
 		m = login(m_f.m_sDead, "ann", "pw");
 		Assert.Equal("Login failed", Play.text(m.m_iWndMsg, 0));
 	}
+
+	/// <summary>A new game driven to its end, Yes, Send.</summary>
+	static MainCanvas send(string url)
+	{
+		MainCanvas m = Play.newGame();
+
+		m.m_sServer = url;
+		m.setSByteA(m.LoginID, new J_String("bob"));
+		m.setSByteA(m.LoginPass, new J_String("pw"));
+		m.m_la[0] = 165542400000L - 7200000;
+		while(m.m_la[0] < 165542400000L)	m.nextFrame(1 << 30);
+		m.m_dwCount = 0;
+		m.run();
+		Assert.Equal(12, m.m_iState);
+		Assert.Equal("Fund + assets 1,000,000", Play.text(m.m_iWndRank, 0));
+		Play.press(m, Play.SELECT);
+		Assert.Equal(13, m.m_iState);
+		Play.press(m, Play.SELECT);
+		Assert.Equal(15, m.m_iState);
+		return m;
+	}
+
+	[Fact]
+	public void EntrySendsTheScoreAndTheSave()
+	{
+		MainCanvas m = send(m_f.m_sUrl);
+
+		Assert.Equal("Entry sent", Play.text(m.m_iWndRankResultMain, 0));
+		Assert.Equal(1000000, m.m_la[4]);
+		Assert.Equal("bob 1000000\n", File.ReadAllText(Path.Combine(m_f.m_sDir, "entries/scores.txt")));
+		m.m_la[4] = 0;
+		m.saveGame(3, 0);
+		Assert.Equal(File.ReadAllBytes("save3.dat"), File.ReadAllBytes(Path.Combine(m_f.m_sDir, "entries/bob.dat")));
+		File.Delete("save3.dat");
+		m = send(m_f.m_sDead);
+		Assert.Equal("Sending failed", Play.text(m.m_iWndRankResultMain, 0));
+		Assert.Equal(0, m.m_la[4]);
+	}
 }
