@@ -92,10 +92,8 @@ public class ServerTests : IClassFixture<ServerFixture>
 		m.m_sServer = url;
 		m.setSByteA(m.LoginID, new J_String("bob"));
 		m.setSByteA(m.LoginPass, new J_String("pw"));
-		m.m_la[0] = 165542400000L - 7200000;
-		while(m.m_la[0] < 165542400000L)	m.nextFrame(1 << 30);
-		m.m_dwCount = 0;
-		m.run();
+		m.m_la[0] = 165542400000L - 1;
+		while(m.m_iState == 11 && m.m_la[0] < 165542400000L)	m.run();
 		Assert.Equal(12, m.m_iState);
 		Assert.Equal("Fund + assets 1,000,000", Play.text(m.m_iWndRank, 0));
 		Play.press(m, Play.SELECT);
