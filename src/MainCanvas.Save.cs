@@ -64,21 +64,30 @@ internal partial class MainCanvas
 		};
 	}
 
+	/// <summary>A request to the server whose body begins with the getPostHed line of cmd
+	/// (0-terminated).</summary>
+	public unsafe HttpConnection openPost(string cmd, J_String prm)
+	{
+		HttpConnection hc = new HttpConnection(new J_String(m_sServer));
+		J_String h = null;
+
+		fixed(sbyte* p = new J_String("train\0").getBytes(), q = new J_String(cmd).getBytes())	getPostHed(ref h, p, q, prm);
+		writeDOS(new DataOutputStream(hc.openOutputStream()), h.getBytes());
+		return hc;
+	}
+
 	/// <summary>net 0: to save&lt;slot&gt;.dat; net 1: the score entry to the server (throws when it fails).</summary>
-	public unsafe void saveGame(int slot, int net)
+	public void saveGame(int slot, int net)
 	{
 		MTP[] a = getSaveAry();
 		HttpConnection hc = null;
 		DataOutputStream dos;
-		J_String h = null;
 		int i;
 
 		if(net == 0)	dos = new DataOutputStream(File.Create("save" + slot + ".dat"));
 		else {
-			hc = new HttpConnection(new J_String(m_sServer));
+			hc = openPost("entry\0", new J_String((m_la[1] + m_la[3]).ToString()));
 			dos = new DataOutputStream(hc.openOutputStream());
-			fixed(sbyte* p = new J_String("train\0").getBytes(), q = new J_String("entry\0").getBytes())	getPostHed(ref h, p, q, new J_String((m_la[1] + m_la[3]).ToString()));
-			writeDOS(dos, h.getBytes());
 			dos.writeByte('\n');
 		}
 		for(i = 0; i < a.Length; i++)	SPWrite(dos, a[i]);
@@ -119,16 +128,10 @@ internal partial class MainCanvas
 	}
 
 	/// <summary>1 when the server accepted the ID and password.</summary>
-	public unsafe int login()
+	public int login()
 	{
-		HttpConnection hc = new HttpConnection(new J_String(m_sServer));
-		DataOutputStream dos = new DataOutputStream(hc.openOutputStream());
-		J_String h = null;
-
-		fixed(sbyte* p = new J_String("train\0").getBytes(), q = new J_String("login\0").getBytes())	getPostHed(ref h, p, q, new J_String());
-		writeDOS(dos, h.getBytes());
 		try {
-			saveGameNet_read_close(hc);
+			saveGameNet_read_close(openPost("login\0", new J_String()));
 		} catch(Exception) {
 			return 0;
 		}
