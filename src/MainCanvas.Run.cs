@@ -45,7 +45,6 @@ internal partial class MainCanvas
 				break;
 			case 8:
 				newGame();
-				init3D();
 				m_iState = 10;
 				repaint();
 				break;
@@ -232,14 +231,6 @@ internal partial class MainCanvas
 		m_sba[4] = 1;
 		m_sba[5] = 1;
 		m_sba[10] = 2;
-		m_iFY = -1;
-		m_iArrow = -1;
-		m_iTrainNo = -1;
-		m_bTrainLock = 0;
-		m_iCmdNow = 0;
-		m_bCursorM = 1;
-		m_bCursorR = 0;
-		m_bTrain = 0;
 		m_lSaveDT = 0;
 		for(i = 0; i < BuyTrainClr.Length; i++)	BuyTrainClr[i] = 0x808080;
 		RND_type = (int)(Module1.timeGetTime() % 1048575) + 1;
@@ -249,7 +240,23 @@ internal partial class MainCanvas
 		Train.resize(0);
 		Bunki.init(128);
 		createMap();
+		startPlay();
+	}
+
+	/// <summary>The play state that a save does not hold, the view and the windows of a game just
+	/// begun or loaded.</summary>
+	public void startPlay()
+	{
+		m_iFY = -1;
+		m_iArrow = -1;
+		m_iTrainNo = -1;
+		m_bTrainLock = 0;
+		m_iCmdNow = 0;
+		m_bCursorM = 1;
+		m_bCursorR = 0;
+		m_bTrain = 0;
 		renewBlockSize(0);
+		init3D();
 		setBeforeDate();
 		putDT();
 	}
@@ -308,7 +315,7 @@ internal partial class MainCanvas
 		m_sba[2] = (sbyte)m_bCmd;
 		// nextFrame stops at each 10-second step of the trains; the rest is run in later frames.
 		if(m_bCmd == 0)	m_iNextCount += ms * 60;
-		m_iNextCount -= nextFrame(m_iNextCount);
+		if(m_la[0] != 165542400000L)	m_iNextCount -= nextFrame(m_iNextCount);
 		if(m_la[0] == 165542400000L) {
 			startRank();
 			return;

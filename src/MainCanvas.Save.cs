@@ -110,20 +110,7 @@ internal partial class MainCanvas
 		for(i = 0; i < a.Length; i++)	SPRead(dis, a[i]);
 		dis.close();
 		setSaveAry(a);
-		// The play state that newGame sets and a save does not hold.
-		m_iFY = -1;
-		m_iArrow = -1;
-		m_iTrainNo = -1;
-		m_bTrainLock = 0;
-		m_iCmdNow = 0;
-		m_bCursorM = 1;
-		m_bCursorR = 0;
-		m_bTrain = 0;
-		renewBlockSize(0);
-		init3D();
-		setBeforeDate();
-		putDT();
-		setFund();
+		startPlay();
 		return 1;
 	}
 
