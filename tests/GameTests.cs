@@ -46,10 +46,9 @@ public class GameTests
 	[Fact]
 	public void TownNearAStationWithDeliveredPassengersGrows()
 	{
-		MainCanvas m = Play.newGame();
+		MainCanvas m = Play.open();
 		int y, x, grown = 0;
 
-		for(y = 80; y < 113; y++)	for(x = 80; x < 113; x++)	m.setMapTyp(y, x, 2);
 		int st = Station.add(96, 96);
 		m.setMapTyp(96, 96, 6, st);
 		for(int d = 0; d < 4; d++) {

@@ -52,6 +52,16 @@ internal static class Play
 		return m;
 	}
 
+	/// <summary>A new game with open land around the cursor cell (96, 96), auto-save off.</summary>
+	public static MainCanvas open()
+	{
+		MainCanvas m = newGame();
+
+		for(int y = 80; y < 113; y++)	for(int x = 80; x < 113; x++)	m.setMapTyp(y, x, 2);
+		m.m_sba[5] = 0;
+		return m;
+	}
+
 	/// <summary>Runs the game clock ms on, as the frames do.</summary>
 	public static void advance(MainCanvas m, long ms)
 	{

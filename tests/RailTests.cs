@@ -4,16 +4,6 @@ public class RailTests
 {
 	const int U = Play.UP, D = Play.DOWN, L = Play.LEFT, R = Play.RIGHT, S = Play.SELECT, C = Play.CANCEL;
 
-	/// <summary>A new game with open land around the cursor cell (96, 96), auto-save off.</summary>
-	static MainCanvas open()
-	{
-		MainCanvas m = Play.newGame();
-
-		for(int y = 80; y < 113; y++)	for(int x = 80; x < 113; x++)	m.setMapTyp(y, x, 2);
-		m.m_sba[5] = 0;
-		return m;
-	}
-
 	static int[] rail(int i)
 	{
 		return new int[] { Rail.m_iFY[i], Rail.m_iFX[i], Rail.m_iTY[i], Rail.m_iTX[i] };
@@ -22,7 +12,7 @@ public class RailTests
 	[Fact]
 	public void BuildJoinAndBranch()
 	{
-		MainCanvas m = open();
+		MainCanvas m = Play.open();
 		long f = m.m_la[1];
 		long c;
 		int p = 0;
@@ -61,7 +51,7 @@ public class RailTests
 	[Fact]
 	public void CrossAtRightAngles()
 	{
-		MainCanvas m = open();
+		MainCanvas m = Play.open();
 
 		// A diagonal from the corner (96, 96) two cells up-right, then the other diagonal across it.
 		Play.press(m, S, S, S, S, U, U, U, U, R, R, R, R, S, S);
@@ -76,7 +66,7 @@ public class RailTests
 	[Fact]
 	public void RemoveAMiddleCell()
 	{
-		MainCanvas m = open();
+		MainCanvas m = Play.open();
 		long f;
 
 		Play.press(m, S, S, S, U, S, R, R, R, R, R, S, S, C, C);
@@ -95,7 +85,7 @@ public class RailTests
 	[Fact]
 	public void BranchTimetableFromSixToNine()
 	{
-		MainCanvas m = open();
+		MainCanvas m = Play.open();
 		sbyte[] a;
 
 		Bunki.add(6176, 6272, 27);
@@ -114,7 +104,7 @@ public class RailTests
 	[Fact]
 	public void NoBranchHere()
 	{
-		MainCanvas m = open();
+		MainCanvas m = Play.open();
 
 		Play.press(m, S, S, D, D, S, S);
 		Assert.Equal("No branch here", Play.text(m.m_iWndMsg, 0));
@@ -124,7 +114,7 @@ public class RailTests
 	[Fact]
 	public void JoinsAnEndOnlyWithin30Degrees()
 	{
-		MainCanvas m = open();
+		MainCanvas m = Play.open();
 
 		Rail.add(6144, 6144, 6272, 6272);
 		m.m_iFY = 6272;
@@ -147,7 +137,7 @@ public class RailTests
 	[Fact]
 	public void BranchNeedsOneRailPassingAtMost45Degrees()
 	{
-		MainCanvas m = open();
+		MainCanvas m = Play.open();
 
 		Rail.add(6176, 6144, 6176, 6464);
 		Assert.Equal(1, Bunki.isSet(6176, 6272, 27, 6208, 6336));
@@ -169,7 +159,7 @@ public class RailTests
 	[Fact]
 	public void DivisionMovesFormsAndTrainsOnTheFarPiece()
 	{
-		MainCanvas m = open();
+		MainCanvas m = Play.open();
 
 		Rail.add(6176, 6144, 6176, 6464);
 		Form.add(0, 0, m.getUfR(32), 96, 96);
@@ -195,7 +185,7 @@ public class RailTests
 	[Fact]
 	public void RemoveCutsEachRailInTheCell()
 	{
-		MainCanvas m = open();
+		MainCanvas m = Play.open();
 
 		Rail.add(6176, 6144, 6176, 6464);
 		Rail.add(6144, 6144, 6336, 6336);

@@ -7,10 +7,8 @@ public class StationTests
 	/// <summary>Open land around (96, 96) and a rail along row 96 over cells 96..100.</summary>
 	static MainCanvas world()
 	{
-		MainCanvas m = Play.newGame();
+		MainCanvas m = Play.open();
 
-		for(int y = 80; y < 113; y++)	for(int x = 80; x < 113; x++)	m.setMapTyp(y, x, 2);
-		m.m_sba[5] = 0;
 		Play.rail(m, 6176, 6144, 6176, 6464);
 		m.m_swa[1] = 96;
 		m.m_swa[2] = 96;
