@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 /// <summary>The game screen: the 2D map, the cursors, the clock and fund windows, the function
 /// keys and the timetable data.</summary>
@@ -127,9 +126,15 @@ internal partial class MainCanvas
 		setFund();
 	}
 
+	/// <summary>The number with thousands separators.</summary>
+	public string toNumber(long v)
+	{
+		return v.ToString("N0", System.Globalization.CultureInfo.InvariantCulture);
+	}
+
 	public void setFund()
 	{
-		TUWnd.setString(m_iWndFund, 0, new J_String("Fund " + m_la[1].ToString("N0", CultureInfo.InvariantCulture)));
+		TUWnd.setString(m_iWndFund, 0, new J_String("Fund " + toNumber(m_la[1])));
 	}
 
 	public void putBalance()
@@ -137,9 +142,9 @@ internal partial class MainCanvas
 		string[] a = { "Income: day ", "Income: month ", "Income: year ", "Expenses: day ", "Expenses: month ", "Expenses: year " };
 		int i;
 
-		for(i = 0; i < 6; i++)	TUWnd.setString(m_iWndCFCBalance, i, new J_String(a[i] + m_sdwa[i / 3 * 6 + i % 3].ToString("N0", CultureInfo.InvariantCulture)));
-		TUWnd.setString(m_iWndCFCBalance, 6, new J_String("Fund " + m_la[1].ToString("N0", CultureInfo.InvariantCulture)));
-		TUWnd.setString(m_iWndCFCBalance, 7, new J_String("Assets " + m_la[3].ToString("N0", CultureInfo.InvariantCulture)));
+		for(i = 0; i < 6; i++)	TUWnd.setString(m_iWndCFCBalance, i, new J_String(a[i] + toNumber(m_sdwa[i / 3 * 6 + i % 3])));
+		TUWnd.setString(m_iWndCFCBalance, 6, new J_String("Fund " + toNumber(m_la[1])));
+		TUWnd.setString(m_iWndCFCBalance, 7, new J_String("Assets " + toNumber(m_la[3])));
 	}
 
 	public void createTimeString(ref J_String a, int h, int m)

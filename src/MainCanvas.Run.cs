@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 /// <summary>
 /// The frame: the screens of m_iState, their windows and keys. m_iCmdNow is the command chosen
@@ -269,7 +268,7 @@ internal partial class MainCanvas
 
 	public void askCost(long c)
 	{
-		askYesNo(new J_String("Cost " + c.ToString("N0", CultureInfo.InvariantCulture)));
+		askYesNo(new J_String("Cost " + toNumber(c)));
 	}
 
 	public void closeWnd(ref int b, int iWnd)
@@ -508,7 +507,7 @@ internal partial class MainCanvas
 		}
 		if(a == 3) {
 			m_iCmdNow = 25;
-			askYesNo(new J_String("Sell No." + n + " for " + (getCostTrain(Train.m_Typ[Train.toIndex(n)]) * 7 / 10).ToString("N0", CultureInfo.InvariantCulture)));
+			askYesNo(new J_String("Sell No." + n + " for " + toNumber(getCostTrain(Train.m_Typ[Train.toIndex(n)]) * 7 / 10)));
 		}
 		repaint();
 	}
@@ -582,10 +581,9 @@ internal partial class MainCanvas
 				break;
 			case 3:
 				if(searchPointIndexM() == -1)	{ putMsg(new J_String("No branch here"), 3000);	break; }
-				TUWnd2.open(m_iWndPointCmd);
 				m_bPointDia = 1;
 				m_bPointCmd = 1;
-				startDia();
+				startDia(m_iWndPointCmd);
 				break;
 			case 11:
 				askCost(20000 + (t != 0 ? getLandValue(m_swa[1], m_swa[2]) : 0));
@@ -595,10 +593,9 @@ internal partial class MainCanvas
 				break;
 			case 13:
 				if(searchFormIndex() == -1)	{ putMsg(new J_String("No platform here"), 3000);	break; }
-				TUWnd2.open(m_iWndFormCmd);
 				m_bFormDia = 1;
 				m_bFormCmd = 1;
-				startDia();
+				startDia(m_iWndFormCmd);
 				break;
 			case 23:
 				a = t == 4 ? Rail.getAllAngle16(m_swa[1], m_swa[2]) : null;
@@ -620,8 +617,10 @@ internal partial class MainCanvas
 		repaint();
 	}
 
-	public void startDia()
+	/// <summary>Opens a timetable's command window with the cursor on the current slot.</summary>
+	public void startDia(int iWnd)
 	{
+		TUWnd2.open(iWnd);
 		renewDiaPos();
 		m_iDiaPF = -1;
 		m_iDiaPS = 1;
@@ -634,8 +633,8 @@ internal partial class MainCanvas
 
 		closeMenus();
 		m_bYesNo = 0;
-		TUWnd.setString(m_iWndRank, 0, new J_String("Fund + assets " + s.ToString("N0", CultureInfo.InvariantCulture)));
-		TUWnd.setString(m_iWndRank, 1, new J_String("Best " + m_la[4].ToString("N0", CultureInfo.InvariantCulture)));
+		TUWnd.setString(m_iWndRank, 0, new J_String("Fund + assets " + toNumber(s)));
+		TUWnd.setString(m_iWndRank, 1, new J_String("Best " + toNumber(m_la[4])));
 		TUWnd.setString(m_iWndRank, 2, new J_String(m_la[4] < s ? "New record: enter it?" : ""));
 		if(m_la[4] < s)	startWndYesNo();
 		m_iState = 12;
@@ -653,7 +652,7 @@ internal partial class MainCanvas
 		m_iState = 2;
 		if(a == 1) {
 			TUWnd.setString(m_iWndEntryMain, 0, new J_String("ID " + toString(LoginID)));
-			TUWnd.setString(m_iWndEntryMain, 1, new J_String("Score " + (m_la[1] + m_la[3]).ToString("N0", CultureInfo.InvariantCulture)));
+			TUWnd.setString(m_iWndEntryMain, 1, new J_String("Score " + toNumber(m_la[1] + m_la[3])));
 			TUWnd2.open(m_iWndEntryCmd);
 			m_iState = 13;
 		}

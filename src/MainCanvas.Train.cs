@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 /// <summary>Trains on the game screen: running them, boarding, and their windows.</summary>
 internal partial class MainCanvas
@@ -66,9 +65,9 @@ internal partial class MainCanvas
 		TUWnd.setString(m_iWndTrainState, 0, new J_String("No." + m_iTrainNo + " Model " + Train.m_Typ[i]));
 		TUWnd.setString(m_iWndTrainState, 1, new J_String(Train.isArrange(i) == 0 ? "Not placed" : Train.m_SP[i] < 0 ? "Stopped" : Train.m_SP[i] / 16000 + " km/h"));
 		TUWnd.setString(m_iWndTrainState, 2, new J_String("Passengers " + Train.getTakeP(i)));
-		TUWnd.setString(m_iWndTrainStateB, 0, new J_String("Income: day " + (Train.m_IncomeD[i] / 300000).ToString("N0", CultureInfo.InvariantCulture)));
-		TUWnd.setString(m_iWndTrainStateB, 1, new J_String("Income: month " + (Train.m_IncomeM[i] / 300000).ToString("N0", CultureInfo.InvariantCulture)));
-		TUWnd.setString(m_iWndTrainStateB, 2, new J_String("Income: year " + (Train.m_IncomeY[i] / 300000).ToString("N0", CultureInfo.InvariantCulture)));
+		TUWnd.setString(m_iWndTrainStateB, 0, new J_String("Income: day " + toNumber(Train.m_IncomeD[i] / 300000)));
+		TUWnd.setString(m_iWndTrainStateB, 1, new J_String("Income: month " + toNumber(Train.m_IncomeM[i] / 300000)));
+		TUWnd.setString(m_iWndTrainStateB, 2, new J_String("Income: year " + toNumber(Train.m_IncomeY[i] / 300000)));
 	}
 
 	/// <summary>Row 0 the model with its speed and price, row 1 the colour with the field being
@@ -79,7 +78,7 @@ internal partial class MainCanvas
 		string s = "Colour";
 		int i;
 
-		TUWnd.setString(m_iWndBuyTrain, 0, new J_String("Model " + m_iBuyTrain + " " + (60 + 10 * m_iBuyTrain) + " km/h " + getCostTrain(m_iBuyTrain).ToString("N0", CultureInfo.InvariantCulture)));
+		TUWnd.setString(m_iWndBuyTrain, 0, new J_String("Model " + m_iBuyTrain + " " + (60 + 10 * m_iBuyTrain) + " km/h " + toNumber(getCostTrain(m_iBuyTrain))));
 		for(i = 1; i <= 3; i++)	s += (m_iBuyTrainClr == i ? " [" : " ") + "RGB"[i - 1] + " " + getByteFromInt(c, 3 - i) + (m_iBuyTrainClr == i ? "]" : "");
 		TUWnd.setString(m_iWndBuyTrain, 1, new J_String(s));
 	}
