@@ -98,7 +98,7 @@ internal partial class MainCanvas
 		else	saveGameNet_read_close(hc);
 	}
 
-	/// <summary>1 loaded, 0 no save.</summary>
+	/// <summary>1 loaded, 0 no save or one cut short.</summary>
 	public int loadGame(int slot)
 	{
 		MTP[] a = getSaveAry();
@@ -107,8 +107,13 @@ internal partial class MainCanvas
 
 		if(!File.Exists("save" + slot + ".dat"))	return 0;
 		dis = new DataInputStream(File.OpenRead("save" + slot + ".dat"));
-		for(i = 0; i < a.Length; i++)	SPRead(dis, a[i]);
-		dis.close();
+		try {
+			for(i = 0; i < a.Length; i++)	SPRead(dis, a[i]);
+		} catch(Exception) {
+			return 0;
+		} finally {
+			dis.close();
+		}
 		setSaveAry(a);
 		startPlay();
 		return 1;

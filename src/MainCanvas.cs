@@ -1959,10 +1959,12 @@ internal partial class MainCanvas : Canvas
 		int nx;
 		int st;
 		int price;
+		int angle;
 		
 		// The 360° angle is quantized to 16 directions, then limited by the start point. From a
-		// cell corner any of the 16 may be used, but shallow diagonals turn into full ones. From
-		// an edge midpoint only directions crossing that edge are allowed.
+		// cell corner any of the 16 may be used, but an axis direction leans half a step to the
+		// side of the angle. From an edge midpoint only directions crossing that edge are allowed.
+		angle = d;
 		d = TUJLib.getAngle16from360(d);
 				
 		y = getVY(d);
@@ -1971,11 +1973,11 @@ internal partial class MainCanvas : Canvas
 		if(m_iFY % 64 == 0 && m_iFX % 64 == 0) {
 			if(abs(y) + abs(x) == 2) {
 				if(x == 0) {
-					if(d > 90 && d < 270)	x = -1;
+					if(angle > 90 && angle < 270)	x = -1;
 					else					x = 1;
 				}
 				else {
-					if(d < 180)	y = 1;
+					if(angle < 180)	y = 1;
 					else			y = -1;
 				}
 			}
@@ -3620,7 +3622,7 @@ internal partial class MainCanvas : Canvas
 		for(i = 0; i < v.Length; i++) {
 			v[i] = dis.readLong();
 		}
-		} catch(Exception) {}
+		} catch(Exception) { throw; }
 	}
 
 	public void readDIS(DataInputStream dis, int[] v)
@@ -3631,7 +3633,7 @@ internal partial class MainCanvas : Canvas
 		for(i = 0; i < v.Length; i++) {
 			v[i] = dis.readInt();
 		}
-		} catch(Exception) {}
+		} catch(Exception) { throw; }
 	}
 	
 	public void readDIS(DataInputStream dis, short[] v)
@@ -3642,7 +3644,7 @@ internal partial class MainCanvas : Canvas
 		for(i = 0; i < v.Length; i++) {
 			v[i] = dis.readShort();
 		}
-		} catch(Exception) {}
+		} catch(Exception) { throw; }
 	}
 
 	public void readDIS(DataInputStream dis, sbyte[] v)
@@ -3653,7 +3655,7 @@ internal partial class MainCanvas : Canvas
 		for(i = 0; i < v.Length; i++) {
 			v[i] = dis.readByte();
 		}
-		} catch(Exception) {}
+		} catch(Exception) { throw; }
 	}
 	
 	public long[] readDISAry(DataInputStream dis, long[] v)

@@ -64,6 +64,21 @@ public class RailTests
 	}
 
 	[Fact]
+	public void FromACornerAnAxisLeansToTheCursorsSide()
+	{
+		MainCanvas m = Play.open();
+
+		// From corners nearly along +y, a little to -x and a little to +x, then nearly along +x,
+		// a little to -y.
+		Play.rail(m, 6144, 6144, 6400, 6120);
+		Play.rail(m, 6144, 6400, 6400, 6424);
+		Play.rail(m, 6656, 6144, 6632, 6400);
+		Assert.True(rail(0)[3] < 6144);
+		Assert.True(rail(1)[3] > 6400);
+		Assert.True(rail(2)[2] < 6656);
+	}
+
+	[Fact]
 	public void RemoveAMiddleCell()
 	{
 		MainCanvas m = Play.open();

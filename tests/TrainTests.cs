@@ -249,5 +249,9 @@ public class TrainTests
 		Assert.Equal(0, Train.m_SP[i]);
 		Assert.Equal(255, Train.getTakeP(i));
 		Assert.Equal(0, Station.m_aSS[i * 16 + 1]);
+		// A station on the other side of the rail is found as well.
+		Play.station(m, 99, 90);
+		place(m, 0, 100, 90, 0);
+		Assert.Equal(Station.searchIndex(99, 90), m.searchStopStation(i));
 	}
 }
