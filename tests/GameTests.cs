@@ -126,36 +126,28 @@ public class GameTests
 		Assert.Equal(new[] { 0, 0, 0 }, new[] { m.m_iCmdNow, m.m_bTrain, m.m_bCTrain });
 	}
 
-	static void function(MainCanvas m, int row, params int[] keys)
-	{
-		Play.press(m, Play.SELECT, Play.DOWN, Play.DOWN, Play.DOWN, Play.DOWN, Play.SELECT);
-		for(int i = 0; i < row; i++)	Play.press(m, Play.DOWN);
-		Play.press(m, Play.SELECT);
-		Play.press(m, keys);
-	}
-
 	[Fact]
 	public void FunctionMenu()
 	{
 		MainCanvas m = Play.newGame();
 
 		m.addFund(-123);
-		function(m, 0);
+		Play.function(m, 0);
 		Assert.Equal(1, m.m_bCFCBalance);
 		Assert.Equal("Expenses: day 123", Play.text(m.m_iWndCFCBalance, 3));
 		Assert.Equal("Fund 999,877", Play.text(m.m_iWndCFCBalance, 6));
 		Play.press(m, Play.LEFT);
 		Assert.Equal(0, m.m_bCFCBalance);
 		Play.press(m, Play.CANCEL, Play.CANCEL);
-		function(m, 1, Play.DOWN, Play.SELECT);
+		Play.function(m, 1, Play.DOWN, Play.SELECT);
 		Assert.Equal(new[] { 1, 20 }, new[] { (int)m.m_sba[10], m.getRRate() });
 		Assert.Equal(0, m.m_bCmd);
-		function(m, 2, Play.DOWN, Play.DOWN, Play.SELECT);
+		Play.function(m, 2, Play.DOWN, Play.DOWN, Play.SELECT);
 		Assert.Equal(m.m_fontT, m.getDJFont());
-		function(m, 3);
+		Play.function(m, 3);
 		Assert.Equal(0, m.m_sba[5]);
 		Assert.Equal("Auto save off", Play.text(m.m_iWndMsg, 0));
-		function(m, 6);
+		Play.function(m, 6);
 		Assert.Equal(2, m.m_iState);
 	}
 }

@@ -85,6 +85,15 @@ internal static class Play
 		m.constructStation();
 	}
 
+	/// <summary>Cmd, Function, the row, then the keys.</summary>
+	public static void function(MainCanvas m, int row, params int[] keys)
+	{
+		press(m, SELECT, DOWN, DOWN, DOWN, DOWN, SELECT);
+		for(int i = 0; i < row; i++)	press(m, DOWN);
+		press(m, SELECT);
+		press(m, keys);
+	}
+
 	public static string text(int iWnd, int row)
 	{
 		return TUW_Text.m_sa[TUWnd.getText(iWnd, row)].ToString();

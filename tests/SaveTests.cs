@@ -5,23 +5,6 @@ public class SaveTests
 {
 	const int S = Play.SELECT, D = Play.DOWN, C = Play.CANCEL;
 
-	/// <summary>Cmd, Function, the row.</summary>
-	static void func(MainCanvas m, int row)
-	{
-		Play.press(m, S, D, D, D, D, S);
-		for(int i = 0; i < row; i++)	Play.press(m, D);
-		Play.press(m, S);
-	}
-
-	static void rail(MainCanvas m, int fy, int fx, int ty, int tx)
-	{
-		m.m_iFY = fy;
-		m.m_iFX = fx;
-		m.m_swa[3] = (short)ty;
-		m.m_swa[4] = (short)tx;
-		m.constructRail();
-	}
-
 	[Fact]
 	public void SavedGameComesBackAfterANewGame()
 	{
@@ -30,14 +13,10 @@ public class SaveTests
 		m.m_sba[5] = 0;
 		for(int y = 90; y < 112; y++)	for(int x = 70; x < 110; x++)	m.setMapTyp(y, x, 2);
 		Play.advance(m, 90000000);
-		rail(m, 6432, 5120, 6432, 6400);
-		rail(m, 6432, 5760, 6560, 6016);
+		Play.rail(m, 6432, 5120, 6432, 6400);
+		Play.rail(m, 6432, 5760, 6560, 6016);
 		m.setABit(Bunki.m_sbaDia, 5, 1);
-		for(int x = 82; x < 98; x += 15) {
-			m.m_swa[1] = 101;
-			m.m_swa[2] = (short)x;
-			m.constructStation();
-		}
+		for(int x = 82; x < 98; x += 15)	Play.station(m, 101, x);
 		Form.m_DD[3] = 0;
 		m.m_iFY = 110;
 		m.m_iFX = 70;
@@ -57,7 +36,7 @@ public class SaveTests
 		int[] sd = (int[])m.m_sdwa.Clone();
 
 		MainCanvas n = Play.newGame();
-		func(n, 6);
+		Play.function(n, 6);
 		Play.press(n, S, D, S);
 		Assert.Equal(10, n.m_iState);
 		Assert.Equal(la, n.m_la);
@@ -94,7 +73,7 @@ public class SaveTests
 		Assert.True(File.Exists("save2.dat"));
 		File.Delete("save2.dat");
 		Play.press(m, C, C);
-		func(m, 3);
+		Play.function(m, 3);
 		Assert.Equal("Auto save off", Play.text(m.m_iWndMsg, 0));
 		Play.press(m, S, S, S, S, Play.RIGHT, Play.RIGHT, S, S);
 		Assert.Equal(2, Rail.size());
