@@ -2790,7 +2790,7 @@ internal partial class MainCanvas : Canvas
 		TUWnd2.put(m_iWndBG);
 		
 		TUWnd2.put(m_iWndTitleBG);
-		TUWnd.qv(m_iWndTitleLogin, 4, new J_String(LoginID));
+		TUWnd.setString(m_iWndTitleLogin, 4, new J_String(LoginID));
 		J_String f = null;
 		toAsterString(ref f, LoginPass);
 		TUWnd.setString(m_iWndTitleLogin, 5, f);

@@ -104,11 +104,6 @@ internal static class TUWnd
 		TUW_Text.m_sa[getText(iWnd, row)] = s;
 	}
 
-	public static void qv(int iWnd, int row, J_String s)
-	{
-		setString(iWnd, row, s);
-	}
-
 	public static void setY(int iWnd, int y)
 	{
 		m_iaY[iWnd] = y;
