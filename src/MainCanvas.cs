@@ -3211,7 +3211,7 @@ internal partial class MainCanvas : Canvas
 			Train.renewRYX(trainN);
 			trans.translate(Train.getRCX(trainN), Train.getRCY(trainN), 0);
 			
-			trans.rotate(0, 0, 1, TUJLib.getAngle360(Train.getVector(trainN)));
+			trans.rotate(0, 0, 1, TUJLib.getAngle360(Train.getAngle16(trainN)));
 			
 			g3d.renderObject3D(m_prTrain, trans);
 			

@@ -304,14 +304,9 @@ internal static class Train
 	}
 
 	/// <summary>The 16-way heading, tail to head.</summary>
-	public static int getVector(int i)
-	{
-		return TUJLib.getAngle16from360(TUJLib.getAngle(m_aRY[i * 2 + 1], m_aRX[i * 2 + 1], m_aRY[i * 2], m_aRX[i * 2]));
-	}
-
 	public static int getAngle16(int i)
 	{
-		return getVector(i);
+		return TUJLib.getAngle16from360(TUJLib.getAngle(m_aRY[i * 2 + 1], m_aRX[i * 2 + 1], m_aRY[i * 2], m_aRX[i * 2]));
 	}
 
 	/// <summary>Trains on the given rails go back to bought but not placed.</summary>
