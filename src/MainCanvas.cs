@@ -3071,7 +3071,7 @@ internal partial class MainCanvas : Canvas
 	
 	public void putMap3D()
 	{
-		int stateB;
+		int c;
 		int a, d, g, i, n, m, l;
 		
 		Graphics3D g3d;
@@ -3088,7 +3088,7 @@ internal partial class MainCanvas : Canvas
 		int width;
 		int height;
 		
-		int ROOT, trainN, y, x;
+		int j, trainN, y, x;
 
 		Transform rTrans;
 		
@@ -3159,11 +3159,11 @@ internal partial class MainCanvas : Canvas
 		
 		// Ground is drawn in 8x8-cell chunks, only those overlapping the view square of ±n cells
 		// around the cursor.
-		for(ROOT = 0; ROOT < 192/8; ROOT++) {
+		for(j = 0; j < 192/8; j++) {
 			for(a = 0; a < 192/8; a++) {
-				if(ROOT*8+7 < y || ROOT*8 > g || a*8+7 < x || a*8 > m)	continue;
+				if(j*8+7 < y || j*8 > g || a*8+7 < x || a*8 > m)	continue;
 				
-				n = ROOT * 192/8 + a;
+				n = j * 192/8 + a;
 				
 				g3d.renderObject3D(m_praGround[n], null);
 				
@@ -3172,15 +3172,15 @@ internal partial class MainCanvas : Canvas
 		}
 		
 		for(d = 0; d < 192; d++) {
-			for(stateB = 0; stateB < 192; stateB++) {
-				if(d < y || d > g || stateB < x || stateB > m)	continue;
+			for(c = 0; c < 192; c++) {
+				if(d < y || d > g || c < x || c > m)	continue;
 				
-				n = getMapTyp(d, stateB);
+				n = getMapTyp(d, c);
 				if(n < 7 || n > 30)	continue;
 				
 				groundTrans = new Transform();
 				
-				groundTrans.translate(stateB * 64 + 32, d * 64 + 32, 0);
+				groundTrans.translate(c * 64 + 32, d * 64 + 32, 0);
 						
 				g3d.renderObject3D(m_graBuilding[n - 7], groundTrans);
 				
@@ -3188,12 +3188,12 @@ internal partial class MainCanvas : Canvas
 			}
 		}
 		
-		for(ROOT = 0; ROOT < Station.size(); ROOT++) {
-			if(Station.m_Y[ROOT] < 0)			continue;
-			if(Station.m_Y[ROOT] < y || Station.m_Y[ROOT] > g || Station.m_X[ROOT] < x || Station.m_X[ROOT] > m)	continue;
+		for(j = 0; j < Station.size(); j++) {
+			if(Station.m_Y[j] < 0)			continue;
+			if(Station.m_Y[j] < y || Station.m_Y[j] > g || Station.m_X[j] < x || Station.m_X[j] > m)	continue;
 
 			rTrans = new Transform();
-			rTrans.translate(Station.m_X[ROOT] * 64 + 32, Station.m_Y[ROOT] * 64 + 32, 0);
+			rTrans.translate(Station.m_X[j] * 64 + 32, Station.m_Y[j] * 64 + 32, 0);
 			
 			g3d.renderObject3D(m_prPlatform, rTrans);
 			
@@ -3221,17 +3221,17 @@ internal partial class MainCanvas : Canvas
 		if(m_iFY != -1) {
 			if(m_iFT == 0) {
 				d = m_iPutRailFY;
-				stateB = m_iPutRailFX;
+				c = m_iPutRailFX;
 				a = m_iPutRailTY;
 				n = m_iPutRailTX;
 				
 				groundTrans = new Transform();
 
-				groundTrans.translate((stateB + n) / 2, (d + a) / 2, 0);
+				groundTrans.translate((c + n) / 2, (d + a) / 2, 0);
 				
-				groundTrans.rotate(0, 0, 1, TUJLib.getAngle(d, stateB, a, n));
+				groundTrans.rotate(0, 0, 1, TUJLib.getAngle(d, c, a, n));
 				
-				i = TUJLib.getLength(d, stateB, a, n);
+				i = TUJLib.getLength(d, c, a, n);
 				groundTrans.scale((float)(i/64d), 1, 1);
 				
 				g3d.renderObject3D(m_prRail, groundTrans);
@@ -3243,15 +3243,15 @@ internal partial class MainCanvas : Canvas
 					if(d < y)	continue;
 					else if(d > g)	break;
 					
-					for(stateB = 0; stateB < 192; stateB++) {
-						if(stateB < x)	continue;
-						else if(stateB > m)	break;
+					for(c = 0; c < 192; c++) {
+						if(c < x)	continue;
+						else if(c > m)	break;
 						
-						if(m_sbaSelectRegion[d*192+stateB] == 0)	continue;
+						if(m_sbaSelectRegion[d*192+c] == 0)	continue;
 						
 						rTrans = new Transform();
 						
-						rTrans.translate(getRXfromMX(stateB), getRYfromMY(d), 0);
+						rTrans.translate(getRXfromMX(c), getRYfromMY(d), 0);
 
 						g3d.renderObject3D(m_prSelectRegion, rTrans);
 						
@@ -3302,7 +3302,7 @@ internal partial class MainCanvas : Canvas
 	
 	public void set3dCursor()
 	{
-		int qq, e;
+		int y, x;
 		int[] vertex = null;
 		
 		vertex = m_prCursorP.getVertexArray();
@@ -3319,89 +3319,89 @@ internal partial class MainCanvas : Canvas
 		vertex[7] = m_sdwa[12] / 25 + 20;
 		vertex[8] = 120;
 		
-		qq = m_swa[1] * 64;
-		e = m_swa[2] * 64;
+		y = m_swa[1] * 64;
+		x = m_swa[2] * 64;
 		
 		vertex = m_prCursorW.getVertexArray();
-		vertex[0] = e - 7;
-		vertex[1] = qq - 7;
+		vertex[0] = x - 7;
+		vertex[1] = y - 7;
 		vertex[2] = 1;
-		vertex[3] = e + 70;
-		vertex[4] = qq - 7;
+		vertex[3] = x + 70;
+		vertex[4] = y - 7;
 		vertex[5] = 1;
-		vertex[6] = e + 70;
-		vertex[7] = qq - 7;
+		vertex[6] = x + 70;
+		vertex[7] = y - 7;
 		vertex[8] = 1;
 		
-		vertex[9] = e + 70;
-		vertex[10] = qq + 70;
+		vertex[9] = x + 70;
+		vertex[10] = y + 70;
 		vertex[11] = 1;
-		vertex[12] = e + 70;
-		vertex[13] = qq + 70;
+		vertex[12] = x + 70;
+		vertex[13] = y + 70;
 		vertex[14] = 1;
-		vertex[15] = e - 7;
-		vertex[16] = qq + 70;
+		vertex[15] = x - 7;
+		vertex[16] = y + 70;
 		vertex[17] = 1;
 		
-		vertex[18] = e - 7;
-		vertex[19] = qq + 70;
+		vertex[18] = x - 7;
+		vertex[19] = y + 70;
 		vertex[20] = 1;
-		vertex[21] = e - 7;
-		vertex[22] = qq - 7;
+		vertex[21] = x - 7;
+		vertex[22] = y - 7;
 		vertex[23] = 1;
 
-		vertex[0+24] = e - 7 + 3;
-		vertex[1+24] = qq - 7 + 3;
+		vertex[0+24] = x - 7 + 3;
+		vertex[1+24] = y - 7 + 3;
 		vertex[2+24] = 1;
-		vertex[3+24] = e + 70 - 3;
-		vertex[4+24] = qq - 7 + 3;
+		vertex[3+24] = x + 70 - 3;
+		vertex[4+24] = y - 7 + 3;
 		vertex[5+24] = 1;
-		vertex[6+24] = e + 70 - 3;
-		vertex[7+24] = qq - 7 + 3;
+		vertex[6+24] = x + 70 - 3;
+		vertex[7+24] = y - 7 + 3;
 		vertex[8+24] = 1;
 		
-		vertex[9+24] = e + 70 - 3;
-		vertex[10+24] = qq + 70 - 3;
+		vertex[9+24] = x + 70 - 3;
+		vertex[10+24] = y + 70 - 3;
 		vertex[11+24] = 1;
-		vertex[12+24] = e + 70 - 3;
-		vertex[13+24] = qq + 70 - 3;
+		vertex[12+24] = x + 70 - 3;
+		vertex[13+24] = y + 70 - 3;
 		vertex[14+24] = 1;
-		vertex[15+24] = e - 7 + 3;
-		vertex[16+24] = qq + 70 - 3;
+		vertex[15+24] = x - 7 + 3;
+		vertex[16+24] = y + 70 - 3;
 		vertex[17+24] = 1;
 		
-		vertex[18+24] = e - 7 + 3;
-		vertex[19+24] = qq + 70 - 3;
+		vertex[18+24] = x - 7 + 3;
+		vertex[19+24] = y + 70 - 3;
 		vertex[20+24] = 1;
-		vertex[21+24] = e - 7 + 3;
-		vertex[22+24] = qq - 7 + 3;
+		vertex[21+24] = x - 7 + 3;
+		vertex[22+24] = y - 7 + 3;
 		vertex[23+24] = 1;
 
-		vertex[0+48] = e - 7 + 6;
-		vertex[1+48] = qq - 7 + 6;
+		vertex[0+48] = x - 7 + 6;
+		vertex[1+48] = y - 7 + 6;
 		vertex[2+48] = 1;
-		vertex[3+48] = e + 70 - 6;
-		vertex[4+48] = qq - 7 + 6;
+		vertex[3+48] = x + 70 - 6;
+		vertex[4+48] = y - 7 + 6;
 		vertex[5+48] = 1;
-		vertex[6+48] = e + 70 - 6;
-		vertex[7+48] = qq - 7 + 6;
+		vertex[6+48] = x + 70 - 6;
+		vertex[7+48] = y - 7 + 6;
 		vertex[8+48] = 1;
 		
-		vertex[9+48] = e + 70 - 6;
-		vertex[10+48] = qq + 70 - 6;
+		vertex[9+48] = x + 70 - 6;
+		vertex[10+48] = y + 70 - 6;
 		vertex[11+48] = 1;
-		vertex[12+48] = e + 70 - 6;
-		vertex[13+48] = qq + 70 - 6;
+		vertex[12+48] = x + 70 - 6;
+		vertex[13+48] = y + 70 - 6;
 		vertex[14+48] = 1;
-		vertex[15+48] = e - 7 + 6;
-		vertex[16+48] = qq + 70 - 6;
+		vertex[15+48] = x - 7 + 6;
+		vertex[16+48] = y + 70 - 6;
 		vertex[17+48] = 1;
 		
-		vertex[18+48] = e - 7 + 6;
-		vertex[19+48] = qq + 70 - 6;
+		vertex[18+48] = x - 7 + 6;
+		vertex[19+48] = y + 70 - 6;
 		vertex[20+48] = 1;
-		vertex[21+48] = e - 7 + 6;
-		vertex[22+48] = qq - 7 + 6;
+		vertex[21+48] = x - 7 + 6;
+		vertex[22+48] = y - 7 + 6;
 		vertex[23+48] = 1;
 	}
 	
