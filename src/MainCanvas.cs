@@ -538,7 +538,6 @@ internal partial class MainCanvas : Canvas
 	public int addPoint(int y, int x, int d, int s)
 	{
 		int n;
-		int a;
 		
 		// Returns -1 when no branch slot is free. With s==0 (planning only) the slot index is
 		// returned and nothing changes.
@@ -549,9 +548,7 @@ internal partial class MainCanvas : Canvas
 		// The rail is split at the point before the branch is registered.
 		Rail.division(y, x);
 		
-		a = Bunki.add(y, x, d);
-		
-		return a;
+		return Bunki.add(y, x, d);
 	}
 	
 	/// <summary>
@@ -801,8 +798,7 @@ internal partial class MainCanvas : Canvas
 		if(c > 0 || m_la[0] % 10000 == 0)	break;
 		} // while(ms > 0)
 		
-		int[] q = TUJLib.arrayresize(r, c + 1);
-		return q;
+		return TUJLib.arrayresize(r, c + 1);
 	}
 	
 	/// <summary>
@@ -873,9 +869,7 @@ internal partial class MainCanvas : Canvas
 	{
 		// The long math keeps the intermediate product from overflowing. Example: n=0 gives
 		// 256*20000/256000*1000 = 20000.
-		int r = (int)(pow_2_8(n*4) * 20000L / 256000L * 1000L);
-		
-		return r;
+		return (int)(pow_2_8(n*4) * 20000L / 256000L * 1000L);
 	}
 	
 	public void sellTrain(int n)
@@ -1872,15 +1866,12 @@ internal partial class MainCanvas : Canvas
 	
 	public int distance(int a, int b)
 	{
-		int c;
 		int x;
 		int y;
 		
 		y = Station.m_Y[a] - Station.m_Y[b];
 		x = Station.m_X[a] - Station.m_X[b];
-		c = Math.sqrt(y*y + x*x);
-		
-		return c;
+		return Math.sqrt(y*y + x*x);
 	}
 	
 	public void drawArrow()
@@ -2166,180 +2157,108 @@ internal partial class MainCanvas : Canvas
 
 	public int getMYfromSY(int y)
 	{
-		int r;
-		
-		r = getMYfromRY(getRYfromSY(y));
-		
-		return r;
+		return getMYfromRY(getRYfromSY(y));
 	}
 	
 	public int getMYfromRY(int y)
 	{
-		int r;
-		
-		r = y / 64;
-		
-		return r;
+		return y / 64;
 	}
 	
 	public int getRYfromSY(int y)
 	{
-		int r;
-		
 		// Screen to rail space: center on the screen, scale by 64 per block, add the view origin
 		// m_swa[5]/[6].
 		y -= getHeight() / 2;
 		y = y * 64 / m_iBlockSize;
-		r = y + m_swa[5];
-		
-		return r;
+		return y + m_swa[5];
 	}
 	
 	public short getRYfromMY(int y)
 	{
-		short r;
-		r = (short)(y * 64);
-		return r;
+		return (short)(y * 64);
 	}
 	
 	public short getRYfromMYC(int y)
 	{
-		short r;
-		
-		r = (short)(getRYfromMY(y)  + 32);
-		
-		return r;
+		return (short)(getRYfromMY(y)  + 32);
 	}
 	
 	public int getSYfromMY(int y)
 	{
-		int r;
-		
-		r = getSYfromRY(y * 64);
-		
-		return r;
+		return getSYfromRY(y * 64);
 	}
 	
 	public int getPYfromMY(int y)
 	{
-		int r;
-		
-		r = getHeight() - getSYfromMY(y) - 1;
-		
-		return r;
+		return getHeight() - getSYfromMY(y) - 1;
 	}
 	
 	public int getPYfromMY_AY()
 	{
-		int r;
-		
-		r = getPYfromMY(m_swa[1]);
-		
-		return r;
+		return getPYfromMY(m_swa[1]);
 	}
 	
 	public int getSYfromRY(int y)
 	{
-		int r;
-		
 		y = y - m_swa[5];
 		y = y * m_iBlockSize / 64;
-		r = y + getHeight() / 2;
-		
-		return r;
+		return y + getHeight() / 2;
 	}
 	
 	public int getPYfromRY(int y)
 	{
-		int r;
-
-		r = getHeight() - getSYfromRY(y) - 1;
-		
-		return r;
+		return getHeight() - getSYfromRY(y) - 1;
 	}
 	
 	public int getMXfromSX(int x)
 	{
-		int r;
-		
-		r = getMXfromRX(getRXfromSX(x));
-		
-		return r;
+		return getMXfromRX(getRXfromSX(x));
 	}
 	
 	public int getMXfromRX(int x)
 	{
-		int r;
-		
-		r = x / 64;
-		
-		return r;
+		return x / 64;
 	}
 	
 	public int getRXfromSX(int x)
 	{
-		int r;
-		
 		x -= getWidth() / 2;
 		x = x * 64 / m_iBlockSize;
-		r = x + m_swa[6];
-		
-		return r;
+		return x + m_swa[6];
 	}
 	
 	public short getRXfromMX(int x)
 	{
-		short r;
-		r = (short)(x * 64);
-		return r;
+		return (short)(x * 64);
 	}
 	
 	public short getRXfromMXC(int x)
 	{
-		short r;
-		
-		r = (short)(getRXfromMX(x) + 32);
-		
-		return r;
+		return (short)(getRXfromMX(x) + 32);
 	}
 	
 	public int getSXfromMX(int x)
 	{
-		int r;
-		
-		r = getSXfromRX(x * 64);
-		
-		return r;
+		return getSXfromRX(x * 64);
 	}
 	
 	public int getSXfromMX_AX()
 	{
-		int r;
-		
-		r = getSXfromMX(m_swa[2]);
-		
-		return r;
+		return getSXfromMX(m_swa[2]);
 	}
 	
 	public int getSXfromRX(int x)
 	{
-		int r;
-		
 		x = x - m_swa[6];
 		x = x * m_iBlockSize / 64;
-		r = x + getWidth() / 2;
-		
-		return r;
+		return x + getWidth() / 2;
 	}
 
 	public int getDiaTime()
 	{
-		int r;
-		
 		// Position within a day in 10-minute slots, 0..143.
-		r = (int)(m_la[0] / 1000 / 60 / 10 % 144);
-		
-		return r;
+		return (int)(m_la[0] / 1000 / 60 / 10 % 144);
 	}
 	
 	public int getDirection(int p)
@@ -2373,18 +2292,12 @@ internal partial class MainCanvas : Canvas
 	
 	public int getHour(int ams)
 	{
-		int r;
-		
-		r = (int)((m_la[0] + ams) / 1000 / 60 / 60);
-		
-		return r;
+		return (int)((m_la[0] + ams) / 1000 / 60 / 60);
 	}
 	
 	public int getHour()
 	{
-		int r = getHour(0);
-		
-		return r;
+		return getHour(0);
 	}
 	
 	public int getLandValue(int y, int x)
@@ -2394,20 +2307,12 @@ internal partial class MainCanvas : Canvas
 	
 	public int getLandValue(int v)
 	{
-		int r;
-		
-		r = pow_2_8(v) / 4;
-	
-		return r;
+		return pow_2_8(v) / 4;
 	}
 	
 	public int getTextWidth()
 	{
-		int r;
-		
-		r = getWidth() * 2 / getFontSize();
-		
-		return r;
+		return getWidth() * 2 / getFontSize();
 	}
 	
 	public int getVector(int d)
@@ -2441,8 +2346,7 @@ internal partial class MainCanvas : Canvas
 	
 	public int getVectorDiffFromD(int a, int b)
 	{
-		int r = getVectorDiff(getVector(a), getVector(b));
-		return r;
+		return getVectorDiff(getVector(a), getVector(b));
 	}
 
 	//DIA
@@ -2674,7 +2578,6 @@ internal partial class MainCanvas : Canvas
 		long h;
 		int c;
 		int n;
-		int r;
 		
 		if(ms == 0)	return 0;
 		
@@ -2706,8 +2609,7 @@ internal partial class MainCanvas : Canvas
 			if(size != c)	break;
 		} while(ms > sc);
 		putDT();
-		r = sc;
-		return r;
+		return sc;
 	}
 	
 	//TIME
@@ -2939,20 +2841,13 @@ internal partial class MainCanvas : Canvas
 	
 	public int getCursorY(int y)
 	{
-		int r;
 		// Takes a cell index and the view origin in 64 units per cell.
-		r = (y - m_swa[5] / 64) * m_iBlockSize + getHeight()/2;
-		
-		return r;
+		return (y - m_swa[5] / 64) * m_iBlockSize + getHeight()/2;
 	}
 	
 	public int getCursorX(int x)
 	{
-		int r;
-		
-		r = (x - m_swa[6] / 64) * m_iBlockSize + getWidth()/2;
-		
-		return r;
+		return (x - m_swa[6] / 64) * m_iBlockSize + getWidth()/2;
 	}
 	
 	public int getPrice(int my, int mx)
@@ -3062,9 +2957,7 @@ internal partial class MainCanvas : Canvas
 	
 	public byte isPlugin(int n)
 	{
-		byte r = 1;
-		
-		return r;
+		return 1;
 	}
 	
 	//3D MAP
@@ -4107,46 +4000,32 @@ internal partial class MainCanvas : Canvas
 
 	public int searchPointIndexM()
 	{
-		int r;
-		r = Bunki.searchIndexM(m_swa[1], m_swa[2]);
-		return r;
+		return Bunki.searchIndexM(m_swa[1], m_swa[2]);
 	}
 	
 	public int searchPointIndexR(int[] yx)
 	{
-		int r;
-		
-		r = Bunki.searchIndex(getMYfromRY(yx[0]), getMXfromRX(yx[1]));
-		
-		return r;
+		return Bunki.searchIndex(getMYfromRY(yx[0]), getMXfromRX(yx[1]));
 	}
 	
 	public int searchFormIndex()
 	{
-		int r;
-		r = Form.searchIndex(m_swa[1], m_swa[2]);
-		return r;
+		return Form.searchIndex(m_swa[1], m_swa[2]);
 	}
 	
 	public int searchStationIndex(int y, int x)
 	{
-		int r;
-		r = Station.searchIndex(y, x);
-		return r;
+		return Station.searchIndex(y, x);
 	}
 	
 	public int searchStationIndex()
 	{
-		int r;
-		r = searchStationIndex(m_swa[1], m_swa[2]);
-		return r;
+		return searchStationIndex(m_swa[1], m_swa[2]);
 	}
 
 	public int searchStationNeighbor(int my, int mx)
 	{
-		int r;
-		r = Station.searchIndexNeighbor(my, mx);
-		return r;
+		return Station.searchIndexNeighbor(my, mx);
 	}
 	
 	public int searchStopStation(int n)
