@@ -565,8 +565,6 @@ internal partial class MainCanvas : Canvas
 		int h;
 		int d;
 		int f;
-		int p;
-		int r;
 
 		for(c = 0; c < 16; c++) {
 			i = n*16 + c;
@@ -581,15 +579,9 @@ internal partial class MainCanvas : Canvas
 			// station's waiting counts, clamped at 0, and the group is dropped.
 			if(st == s) {
 				Station.m_PDH[s] -= d;
-				r = 0;
-				if(0 > Station.m_PDH[s])	r = 0;
-				else						r = Station.m_PDH[s];
-				Station.m_PDH[s] = r;
+				if(0 > Station.m_PDH[s])	Station.m_PDH[s] = 0;
 				Station.m_PDO[s] -= h;
-				p = 0;
-				if(0 > Station.m_PDO[s])	p = 0;
-				else						p = Station.m_PDO[s];
-				Station.m_PDO[s] = p;
+				if(0 > Station.m_PDO[s])	Station.m_PDO[s] = 0;
 			}
 			else {
 				// Stations closer than 6 cells do not let this group off. It keeps riding.
@@ -755,7 +747,6 @@ internal partial class MainCanvas : Canvas
 		r[0] += n;
 		for(i = 0; i < Train.size(); i++) {
 			if(Train.isArrange(i) == 0)	continue;
-			int j = i * 2;
 			v = Train.m_SP[i];
 			// A negative speed is a dwell countdown. When it reaches exactly 0 the train boards
 			// passengers and is reported.
@@ -778,10 +769,8 @@ internal partial class MainCanvas : Canvas
 				// The running cost f is tripled while accelerating and is charged per ms to the
 				// totals and to this train's income.
 				f *= 3;
-				int g;
-				if(Train.getMaxSP_um(i) < v + a * n)	g = Train.getMaxSP_um(i);
-				else									g = v + a * n;
-				Train.m_SP[i] = g;
+				if(Train.getMaxSP_um(i) < v + a * n)	Train.m_SP[i] = Train.getMaxSP_um(i);
+				else									Train.m_SP[i] = v + a * n;
 			}
 			if(Train.advance(i, (long)v*(long)n + (long)a*(long)n*n/2) != 0) {
 				c++;
@@ -917,7 +906,6 @@ internal partial class MainCanvas : Canvas
 		int n;
 		int x;
 		int y;
-		int clamp;
 
 		// m_sba[6]: 0 is 2D mode and nonzero is 3D. The 2D branch moves one cell per press or
 		// repeat (bit 0 of the key state) and scrolls the view by a cell when the cursor gets near
@@ -1013,27 +1001,11 @@ internal partial class MainCanvas : Canvas
 				m_iMsgWait = 0;
 				repaint();
 			}
-			{
-				// Clamps both axes to 0..192*1600-1 so the derived cell index stays within 0..191.
-				if(0 > m_sdwa[12])	clamp = 0;
-				else						clamp = m_sdwa[12];
-			}
-			m_sdwa[12] = clamp;
-			{
-				if(0 > m_sdwa[13])	clamp = 0;
-				else						clamp = m_sdwa[13];
-			}
-			m_sdwa[13] = clamp;
-			{
-				if(192*1600-1 < m_sdwa[12])	clamp = 192*1600-1;
-				else						clamp = m_sdwa[12];
-			}
-			m_sdwa[12] = clamp;
-			{
-				if(192*1600-1 < m_sdwa[13])	clamp = 192*1600-1;
-				else						clamp = m_sdwa[13];
-			}
-			m_sdwa[13] = clamp;
+			// Clamps both axes to 0..192*1600-1 so the derived cell index stays within 0..191.
+			if(0 > m_sdwa[12])	m_sdwa[12] = 0;
+			if(0 > m_sdwa[13])	m_sdwa[13] = 0;
+			if(192*1600-1 < m_sdwa[12])	m_sdwa[12] = 192*1600-1;
+			if(192*1600-1 < m_sdwa[13])	m_sdwa[13] = 192*1600-1;
 			m_swa[1] = (short)(m_sdwa[12] / 1600);
 			m_swa[2] = (short)(m_sdwa[13] / 1600);
 		// } 3D
@@ -1066,7 +1038,6 @@ internal partial class MainCanvas : Canvas
 		int h;
 		int x;
 		int y;
-		int clamp;
 		
 		int r;
 		int d;
@@ -1174,26 +1145,10 @@ internal partial class MainCanvas : Canvas
 				m_iMsgWait = 0;
 				repaint();
 			}
-			{
-				if(0 > m_sdwa[12])	clamp = 0;
-				else						clamp = m_sdwa[12];
-			}
-			m_sdwa[12] = clamp;
-			{
-				if(0 > m_sdwa[13])	clamp = 0;
-				else						clamp = m_sdwa[13];
-			}
-			m_sdwa[13] = clamp;
-			{
-				if(192*1600-1 < m_sdwa[12])	clamp = 192*1600-1;
-				else						clamp = m_sdwa[12];
-			}
-			m_sdwa[12] = clamp;
-			{
-				if(192*1600-1 < m_sdwa[13])	clamp = 192*1600-1;
-				else						clamp = m_sdwa[13];
-			}
-			m_sdwa[13] = clamp;
+			if(0 > m_sdwa[12])	m_sdwa[12] = 0;
+			if(0 > m_sdwa[13])	m_sdwa[13] = 0;
+			if(192*1600-1 < m_sdwa[12])	m_sdwa[12] = 192*1600-1;
+			if(192*1600-1 < m_sdwa[13])	m_sdwa[13] = 192*1600-1;
 			// In 3D the value is snapped to half cells: 800 units in 3D equal 32 rail units.
 			m_swa[3] = (short)(m_sdwa[12] / 800 * 32);
 			m_swa[4] = (short)(m_sdwa[13] / 800 * 32);
@@ -3444,21 +3399,10 @@ internal partial class MainCanvas : Canvas
 		n = m_iBlockSize / 3;
 
 		m_tug.setColor(c);
-		
-		int outerWidth;
-		int innerWidth;
-		{
-			if(5 > n)	outerWidth = 5;
-			else						outerWidth = n;
-		}
-		m_tug.drawLineD(fx, fy, tx, ty, outerWidth);
+		m_tug.drawLineD(fx, fy, tx, ty, System.Math.Max(5, n));
 		
 		m_tug.setColor(0);
-		{
-			if(2 > (n/2))	innerWidth = 2;
-			else						innerWidth = (n/2);
-		}
-		m_tug.drawLineD(fx, fy, tx, ty, innerWidth);
+		m_tug.drawLineD(fx, fy, tx, ty, System.Math.Max(2, n/2));
 	}
 	
 	public void putRail3D(int fy, int fx, int ty, int tx, int c)
