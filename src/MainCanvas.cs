@@ -261,18 +261,15 @@ internal partial class MainCanvas : Canvas
 	public byte initFont()
 	{
 		int a;
-		int b;
 		byte c;
 		
-		a = 0;
 		if(getHeight() < getWidth())	a = getHeight();
 		else							a = getWidth();
-		b = a;
 		
-		if(b == 0)	c = 0;
-		else if(DJFont.m_iScr == b)	c = 1;
+		if(a == 0)	c = 0;
+		else if(DJFont.m_iScr == a)	c = 1;
 		else {
-			DJFont.m_iScr = b;
+			DJFont.m_iScr = a;
 			m_fontM = DJFont.getFont(0x03);
 			m_fontS = DJFont.getFont(0x02);
 			m_fontT = DJFont.getFont(0x01);
@@ -327,16 +324,15 @@ internal partial class MainCanvas : Canvas
 	public int m_strlen(sbyte[] a)
 	{
 		int b;
-		int c;
 		
 		b = 0;
 		while(true) {
-			if(b >= a.Length) { c = b; break; }
-			if(a[b] == 0) { c = b; break; }
+			if(b >= a.Length) break;
+			if(a[b] == 0) break;
 			b++;
 		}
 		
-		return c;
+		return b;
 	}
 	
 	public int RND_get(int n)
@@ -1253,7 +1249,6 @@ internal partial class MainCanvas : Canvas
 	public byte isMouseClickL()
 	{
 		byte r;
-		r = 0;
 		// Requires the button to have just been released (-1), no click already taken this frame,
 		// and no movement since press.
 		if(m_iMouseL == -1 && m_bMouseClick == 0 && m_iMouseLY == m_iMouseY && m_iMouseLX == m_iMouseX)
@@ -1573,10 +1568,9 @@ internal partial class MainCanvas : Canvas
 		for(i = 0; i < 192*192; i++)	RndMap[i] = i;
 		for(i = 0; i < 192*192; i++) {
 			int k;
-			int f = i;
 			int v = RND_get(192*192);
-			k = RndMap[f];
-			RndMap[f] = RndMap[v];
+			k = RndMap[i];
+			RndMap[i] = RndMap[v];
 			RndMap[v] = k;
 		}
 	}
@@ -1609,7 +1603,6 @@ internal partial class MainCanvas : Canvas
 		int[] color = null;
 		
 		icount = 0;
-		color = null;
 		
 		if(type == 3)	num = 3;
 		else			num = 4;
@@ -2503,14 +2496,12 @@ internal partial class MainCanvas : Canvas
 		m_swa[0] = (short)(m_swa[0] + a);
 		if (m_swa[0] < 1)	m_swa[0] = 7;
 
-		x = 0;
-		if(getHeight() < getWidth())	x = getHeight();
-		else						x = getWidth();
-		y = x;
+		if(getHeight() < getWidth())	y = getHeight();
+		else						y = getWidth();
 		// The block size is at least 2 px and at least 1/192 of the short side, and grows as zoom
 		// falls. The loops then pull the cursor back on screen.
-		x = 2; if(2 > y/192)	x = 2; else	x = (y / 192);
-		if(y*8/m_swa[0] / 20 > x)	y = (y*8/m_swa[0] / 20); else					y = x; m_iBlockSize = y;
+		if(2 > y/192)	x = 2; else	x = y / 192;
+		if(y*8/m_swa[0] / 20 > x)	m_iBlockSize = y*8/m_swa[0] / 20; else					m_iBlockSize = x;
 		while(getPYfromMY_AY() < getFontSize() + m_iBlockSize)	m_swa[1]--;
 		while(getPYfromMY_AY() > getHeight() - getFontSize())	m_swa[1]++;
 		while(getSXfromMX_AX() > getWidth() - m_iBlockSize * 2)	m_swa[2]--;
@@ -2532,7 +2523,6 @@ internal partial class MainCanvas : Canvas
 		int sc;
 		long h;
 		int c;
-		int n;
 		
 		if(ms == 0)	return 0;
 		
@@ -2543,10 +2533,8 @@ internal partial class MainCanvas : Canvas
 		// hourly work runs once per hour crossed. It stops early when the train step used less
 		// time than asked.
 		do {
-			c = ms - sc;
-			if(ms - sc < 60 * 60 * 1000)	n = ms - sc;
-			else							n = 60 * 60 * 1000;
-			c = n;
+			if(ms - sc < 60 * 60 * 1000)	c = ms - sc;
+			else							c = 60 * 60 * 1000;
 			h = getHour(c);
 			if(h!=getHour())	c = (int)((60 * 60 * 1000) - m_la[0] % (60 * 60 * 1000));
 			
@@ -3257,9 +3245,7 @@ internal partial class MainCanvas : Canvas
 	
 	public unsafe void putMsg(sbyte* s, int t)
 	{
-		J_String a = null;
-		a = new J_String(s);
-		putMsg(new J_String(a), t);
+		putMsg(new J_String(s), t);
 	}
 	
 	public void putMsg(J_String s, int t)
@@ -3625,18 +3611,15 @@ internal partial class MainCanvas : Canvas
 	
 	public void saveGameNet_read_close(HttpConnection hc)
 	{
-		int ch;
 		InputStream input = null;
 		sbyte[] sbuf = null;
-		
-		input = null;
 		
 		hc.connect();
 		
 		sbuf = new sbyte[1024];
 		
 		input = hc.openInputStream();
-		ch = input.read(sbuf);
+		input.read(sbuf);
 		input.close();
 		
 		hc.close();
@@ -3645,15 +3628,9 @@ internal partial class MainCanvas : Canvas
 	
 	public int SPRead(DataInputStream dis, MTP mtp)
 	{
-		int b;
-		
 		int a;
 		
 		J_String i = null;
-		
-		a = 0;
-		
-		b = 0;
 		
 		// The returned size counts the name, its 0 terminator, the data and a 4-byte length field.
 		a = readDIS(dis, i) + 1;
@@ -3663,9 +3640,7 @@ internal partial class MainCanvas : Canvas
 		if(mtp.sdw != null)	mtp.sdw = readDISAry(dis, mtp.sdw);
 		if(mtp.sqw != null)	mtp.sqw = readDISAry(dis, mtp.sqw);
 		
-		b = a + mtp.size() + 4;
-		
-		return b;
+		return a + mtp.size() + 4;
 	}
 
 	public void SPWrite(DataOutputStream dos, MTP mtp)
