@@ -768,7 +768,7 @@ internal partial class MainCanvas : Canvas
 				if(Train.getMaxSP_um(i) < v + a * n)	Train.m_SP[i] = Train.getMaxSP_um(i);
 				else									Train.m_SP[i] = v + a * n;
 			}
-			if(Train.advance(i, (long)v*(long)n + (long)a*(long)n*n/2) != 0) {
+			if(Train.advance(i, (long)v*n + (long)a*n*n/2) != 0) {
 				c++;
 				r[c] = i;
 			}
@@ -3441,44 +3441,36 @@ internal partial class MainCanvas : Canvas
 	{
 		int i;
 		
-		try {
 		for(i = 0; i < v.Length; i++) {
 			v[i] = dis.readLong();
 		}
-		} catch(Exception) { throw; }
 	}
 
 	public void readDIS(DataInputStream dis, int[] v)
 	{
 		int i;
 		
-		try {
 		for(i = 0; i < v.Length; i++) {
 			v[i] = dis.readInt();
 		}
-		} catch(Exception) { throw; }
 	}
 	
 	public void readDIS(DataInputStream dis, short[] v)
 	{
 		int i;
 		
-		try {
 		for(i = 0; i < v.Length; i++) {
 			v[i] = dis.readShort();
 		}
-		} catch(Exception) { throw; }
 	}
 
 	public void readDIS(DataInputStream dis, sbyte[] v)
 	{
 		int i;
 		
-		try {
 		for(i = 0; i < v.Length; i++) {
 			v[i] = dis.readByte();
 		}
-		} catch(Exception) { throw; }
 	}
 	
 	public long[] readDISAry(DataInputStream dis, long[] v)
